@@ -1625,7 +1625,7 @@ namespace TorteVel
 					sqlCom.CommandText="UPDATE contacts SET Changed"+oID+"='deleted' WHERE uID = "+uID;
 					sqlCom.ExecuteNonQuery();
 					if (connectionTurnedOn) myConnection.Close();
-					Marshal.ReleaseComObject(contactItem);
+					Release(contactItem);
 				}
 				catch (Exception e)
 				{Error(e);}
@@ -1902,7 +1902,7 @@ namespace TorteVel
 					sqlCom.CommandText="UPDATE contacts SET EntryID"+oID+" = '"+ FormatSql(contactItem.EntryID.ToString()) +"', Changed"+oID+" = 'none' WHERE uID = " +ID;
 
 					sqlCom.ExecuteNonQuery();
-					Marshal.ReleaseComObject(contactItem);
+					Release(contactItem);
 				}
 				catch (Exception e)
 				{
