@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Data;
+using System.IO;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;
@@ -560,6 +561,48 @@ namespace TorteVel
 				catch(Exception e){Error(e);}
 			}
 		}
+		/// <summary>
+		/// Loads the PST holding the shared folder and opens the database, creating it for the first user, then registers a
+		/// new user and starts the sync clock.  Called by the SCPC Addin once ValidConfig() is true
+		/// </summary>
+		public void LoadPST()
+		{
+			try
+			{
+				myConnection = new OleDbConnection(dbstring);
+				myConnection.InfoMessage += new OleDbInfoMessageEventHandler(myConnection_InfoMessage);
+				sqlCom = new OleDbCommand("", myConnection);
+				if (!File.Exists(Path.Combine(dblocation, "PCShared.mdb")))
+				{
+					//first user: create the database from the schema shipped with the addin
+					myConnection.Open();
+					foreach (string sql in new StreamReader(GetType().Assembly.GetManifestResourceStream("TorteVel.PCShared.sql")).ReadToEnd().Split(';'))
+					{
+						sqlCom.CommandText = sql;
+						sqlCom.ExecuteNonQuery();
+					}
+					myConnection.Close();
+				}
+
+				objNS = objApp.GetNamespace("MAPI");
+				objNS.AddStore(Path.Combine(pstlocation, storename + ".pst"));
+				objFolders = objNS.Folders;
+				Outlook.MAPIFolder store = objFolders.GetFirst();
+				for (int i=1;i<objFolders.Count;i++) store = objFolders.GetNext();
+				store.Name = storename;
+				contactFolder = GetFolder("Contacts", store.Folders);
+				if (contactFolder == null) contactFolder = store.Folders.Add("Contacts", Outlook.OlDefaultFolders.olFolderContacts);
+				contactItems = contactFolder.Items;
+				storeID = store.StoreID;
+				contactItems.ItemAdd += new Outlook.ItemsEvents_ItemAddEventHandler(contactItems_ItemAdd);
+				contactItems.ItemChange += new Outlook.ItemsEvents_ItemChangeEventHandler(contactItems_ItemChange);
+			}
+			catch (Exception e) { Error(e); }
+			if (isNewUser) RegisterNewUser();
+			clock.Tick += new EventHandler(clock_Tick);
+			SetClock(aSynch);
+		}
+
 		/// <summary>
 		/// unload PST with the specified storename
 		/// </summary>

@@ -48,6 +48,9 @@ namespace System.Data.OleDb
 
 		public OleDbDataReader ExecuteReader(CommandBehavior behavior)
 		{
+			//SQLite gives a statement the columns of the schema it last read, which another user may have altered since:
+			//a query of the schema reads it again, so that the columns are the database's own, as Jet's are
+			using (SqliteCommand schema = new SqliteCommand("SELECT count(*) FROM sqlite_master", Connection.connection)) schema.ExecuteScalar();
 			return new OleDbDataReader(new SqliteCommand(CommandText, Connection.connection).ExecuteReader(behavior));
 		}
 	}

@@ -41,7 +41,7 @@ namespace Microsoft.Office.Interop.Outlook
 		/// </summary>
 		public void Quit()
 		{
-			if (System.Windows.Forms.Application.MessageLoop) System.Windows.Forms.Application.ExitThread();
+			System.Windows.Forms.Application.ExitThread();
 		}
 	}
 
