@@ -132,7 +132,7 @@ namespace TorteVel
 		{
 			//if there are extra objects around, get rid of them
 			Release(contactItems);
-			if (objFolders == null) { objFolders = objNS.Folders; }
+			if (objFolders == null && objNS != null) { objFolders = objNS.Folders; }
 			Release(objFolders);
 			Release(contactFolder);
 			Release(objNS);

@@ -29,6 +29,9 @@ namespace Microsoft.Office.Interop.Outlook
 	public class Application
 	{
 		private NameSpace session;
+		private Explorer explorer = new Explorer();
+
+		public Explorer ActiveExplorer() { return explorer; }
 
 		public NameSpace GetNamespace(string Type)
 		{
@@ -43,6 +46,13 @@ namespace Microsoft.Office.Interop.Outlook
 		{
 			System.Windows.Forms.Application.ExitThread();
 		}
+	}
+
+	public class Explorer
+	{
+		public Microsoft.Office.Core.CommandBars CommandBars { get; private set; }
+
+		internal Explorer() { CommandBars = new Microsoft.Office.Core.CommandBars(); }
 	}
 
 	public class NameSpace

@@ -1,116 +1,14 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Windows.Forms;
 using Microsoft.Win32;
-using Mono.Data.Sqlite;
 using Xunit;
 using Outlook = Microsoft.Office.Interop.Outlook;
 
 namespace TorteVel.Tests
 {
-	/// <summary>
-	/// SharedContact on the Outlook stand-in, each test with its own folders; the registry keys go afterwards
-	/// </summary>
-	public class SharedContactTests : IDisposable
+	public class SharedContactTests : Users
 	{
-		string root = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-		string db;
-		Boxes boxes = new Boxes();
-
-		public SharedContactTests()
-		{
-			db = Dir("db");
-		}
-
-		public void Dispose()
-		{
-			boxes.Dispose();
-			Registry.CurrentUser.DeleteSubKeyTree("Software\\PC Dot Com Inc.", false);
-			Directory.Delete(root, true);
-		}
-
-		string Dir(string name)
-		{
-			return Directory.CreateDirectory(Path.Combine(root, name)).FullName;
-		}
-
-		/// <summary>
-		/// a user's add-in as the SCPC Addin starts it once configured: the first user's on the default key, the others'
-		/// on a subkey of their own
-		/// </summary>
-		internal SharedContact Start(Outlook.Application app, string subkey = null)
-		{
-			SharedContact sc;
-			if (subkey == null)
-			{
-				sc = new SharedContact(app);
-				sc.SetConfig(db, Dir("pst"), "Shared Contacts", "");
-			}
-			else
-			{
-				sc = new SharedContact(app, subkey);
-				sc.SetConfig(db, Dir(subkey), "Shared Contacts");
-			}
-			sc.LoadPST();
-			Sync(sc);
-			return sc;
-		}
-
-		//the user's Outlook handles its events as soon as the add-in is done
-		static void Sync(SharedContact sc)
-		{
-			sc.Sync();
-			Application.DoEvents();
-		}
-
-		static Outlook.Items Folder(Outlook.Application app)
-		{
-			return app.GetNamespace("MAPI").Folders.Item("Shared Contacts").Folders.Item("Contacts").Items;
-		}
-
-		static Outlook.ContactItem Add(Outlook.Application app, string first, string last)
-		{
-			Outlook.ContactItem contact = (Outlook.ContactItem)Folder(app).Add(Outlook.OlItemType.olContactItem);
-			contact.FirstName = first;
-			contact.LastName = last;
-			contact.FullName = first + " " + last;
-			contact.Save();
-			Application.DoEvents();
-			return contact;
-		}
-
-		static List<Outlook.ContactItem> Contacts(Outlook.Application app)
-		{
-			List<Outlook.ContactItem> contacts = new List<Outlook.ContactItem>();
-			Outlook.Items items = Folder(app);
-			for (object item = items.GetFirst(); item != null; item = items.GetNext()) contacts.Add((Outlook.ContactItem)item);
-			return contacts;
-		}
-
-		static List<string> Names(Outlook.Application app)
-		{
-			return Contacts(app).ConvertAll(c => c.FullName);
-		}
-
-		//the first column of each row
-		List<string> Rows(string sql)
-		{
-			List<string> rows = new List<string>();
-			using (SqliteConnection connection = new SqliteConnection("Data Source=" + Path.Combine(db, "PCShared.mdb")))
-			{
-				connection.Open();
-				using (SqliteDataReader reader = new SqliteCommand(sql, connection).ExecuteReader())
-					while (reader.Read()) rows.Add(reader[0].ToString());
-			}
-			return rows;
-		}
-
-		List<string> Columns()
-		{
-			return Rows("SELECT name FROM pragma_table_info('contacts')");
-		}
-
 		[Fact]
 		public void FirstUserCreatesTheDatabaseAndEachUserRegistersOnAnEvaluationLicence()
 		{
@@ -158,7 +56,7 @@ namespace TorteVel.Tests
 
 			contact.Email1Address = "ada@example.org";
 			contact.Save();
-			Application.DoEvents();
+			Idle();
 			Sync(other);
 			Assert.Equal("ada@example.org", Contacts(second)[0].Email1Address);
 			Assert.Empty(boxes.Seen);
