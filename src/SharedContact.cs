@@ -278,13 +278,13 @@ namespace TorteVel
 			}
 			if (contactItem != null) 
 			{
-				for (int i = 0; i < contactItems.Count; i++) 
+				for (int i = 0, count = contactItems.Count; i < count; i++) 
 				{
 					if (i != 0)
 					{
 						try
 						{
-							contactItem = (Outlook.ContactItem)contactItems.GetNext();
+							contactItem = (Outlook.ContactItem)(dontmove ? contactItems.GetFirst() : contactItems.GetNext());
 						}
 						catch
 						{

@@ -1,7 +1,8 @@
 // Stand-in for Microsoft Outlook's object model (Microsoft.Office.Interop.Outlook): the host program that loads the
 // add-in, which can't run here. Only the members the add-in and its host call. It does the work in memory and keeps
 // each store added with AddStore in its .pst file (XML of this stand-in's own), and posts the Items events to the
-// Windows Forms message loop, so that they arrive when the loop next runs, as Outlook's do.
+// Windows Forms message loop, so that they arrive when the loop next runs, as Outlook's do, for the items still in the
+// folder then.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -224,6 +225,7 @@ namespace Microsoft.Office.Interop.Outlook
 		{
 			folder.store.ns.loop.Post(delegate
 			{
+				if (!list.Contains(item)) return;	// deleted or moved away before the loop ran: no event for this folder
 				if (added) { if (ItemAdd != null) ItemAdd(item); }
 				else if (ItemChange != null) ItemChange(item);
 			}, null);

@@ -148,15 +148,19 @@ namespace TorteVel.Tests
 			Outlook.NameSpace earlier = new Outlook.Application().GetNamespace("MAPI");
 			earlier.AddStore(Path.Combine(Dir("pst"), "Shared Contacts.pst"));
 			Outlook.MAPIFolder contacts = earlier.Folders.Item("Personal Folders").Folders.Add("Contacts", Outlook.OlDefaultFolders.olFolderContacts);
-			Outlook.ContactItem contact = (Outlook.ContactItem)contacts.Items.Add(Outlook.OlItemType.olContactItem);
-			contact.FullName = "Grace Hopper";
-			contact.Save();
+			string[] names = { "Grace Hopper", "Alan Turing" };
+			foreach (string name in names)
+			{
+				Outlook.ContactItem contact = (Outlook.ContactItem)contacts.Items.Add(Outlook.OlItemType.olContactItem);
+				contact.FullName = name;
+				contact.Save();
+			}
 
 			boxes.Answer = answer;
 			Outlook.Application app = new Outlook.Application();
 			Start(app);
 			Assert.StartsWith("There are already items in your Shared Contacts folder.", Assert.Single(boxes.Seen));
-			string[] kept = answer == "Yes" ? new[] { "Grace Hopper" } : new string[0];
+			string[] kept = answer == "Yes" ? names : new string[0];
 			Assert.Equal(kept, Names(app));
 			Assert.Equal(kept, Rows("SELECT FullName FROM contacts"));
 		}
