@@ -43,7 +43,7 @@ namespace TorteVel
 		private System.Windows.Forms.CheckBox autoSyncBox;
 		private System.Windows.Forms.Label lNumUsers;
 		private System.Windows.Forms.Label lCompanyName;
-		private System.Windows.Forms.TabPage oops;
+		private System.Windows.Forms.TabPage licenseTab;
 		private System.Windows.Forms.Label label5;
 		private System.Windows.Forms.Button lChangeLicenseBut;
 		private System.Windows.Forms.Button lOKBut;
@@ -171,18 +171,7 @@ namespace TorteVel
 			this.fileOk = new System.Windows.Forms.Button();
 			this.fileCancel = new System.Windows.Forms.Button();
 			this.BrowseDB = new System.Windows.Forms.Button();
-			for(int i = 0;i<1000;i++)
-			{
-				try
-				{
-					this.dbpath = new System.Windows.Forms.TextBox();
-					i = 1000;
-				}
-				catch(System.ArithmeticException)
-				{
-					i++;
-				}
-			}
+			this.dbpath = new System.Windows.Forms.TextBox();
 			this.label2 = new System.Windows.Forms.Label();
 			this.BrowsePST = new System.Windows.Forms.Button();
 			this.pstpath = new System.Windows.Forms.TextBox();
@@ -193,7 +182,7 @@ namespace TorteVel
 			this.autoSyncBox = new System.Windows.Forms.CheckBox();
 			this.syncCancel = new System.Windows.Forms.Button();
 			this.syncOk = new System.Windows.Forms.Button();
-			this.oops = new System.Windows.Forms.TabPage();
+			this.licenseTab = new System.Windows.Forms.TabPage();
 			this.lImportLicense = new System.Windows.Forms.Button();
 			this.lCancelBut = new System.Windows.Forms.Button();
 			this.lOKBut = new System.Windows.Forms.Button();
@@ -219,7 +208,7 @@ namespace TorteVel
 			this.tabPage1.SuspendLayout();
 			this.tabPage2.SuspendLayout();
 			((System.ComponentModel.ISupportInitialize)(this.syncMinutes)).BeginInit();
-			this.oops.SuspendLayout();
+			this.licenseTab.SuspendLayout();
 			this.tabPage3.SuspendLayout();
 			this.SuspendLayout();
 			// 
@@ -227,7 +216,7 @@ namespace TorteVel
 			// 
 			this.tabControl1.Controls.Add(this.tabPage1);
 			this.tabControl1.Controls.Add(this.tabPage2);
-			this.tabControl1.Controls.Add(this.oops);
+			this.tabControl1.Controls.Add(this.licenseTab);
 			this.tabControl1.Controls.Add(this.tabPage3);
 			this.tabControl1.Dock = System.Windows.Forms.DockStyle.Fill;
 			this.tabControl1.Location = new System.Drawing.Point(0, 0);
@@ -382,22 +371,22 @@ namespace TorteVel
 			this.syncOk.Text = "OK";
 			this.syncOk.Click += new System.EventHandler(this.syncOk_Click);
 			// 
-			// oops
+			// licenseTab
 			// 
-			this.oops.Controls.Add(this.lImportLicense);
-			this.oops.Controls.Add(this.lCancelBut);
-			this.oops.Controls.Add(this.lOKBut);
-			this.oops.Controls.Add(this.lChangeLicenseBut);
-			this.oops.Controls.Add(this.label5);
-			this.oops.Controls.Add(this.lUserNum);
-			this.oops.Controls.Add(this.licBox);
-			this.oops.Controls.Add(this.lCompanyName);
-			this.oops.Controls.Add(this.lNumUsers);
-			this.oops.Location = new System.Drawing.Point(4, 22);
-			this.oops.Name = "oops";
-			this.oops.Size = new System.Drawing.Size(458, 190);
-			this.oops.TabIndex = 2;
-			this.oops.Text = "License";
+			this.licenseTab.Controls.Add(this.lImportLicense);
+			this.licenseTab.Controls.Add(this.lCancelBut);
+			this.licenseTab.Controls.Add(this.lOKBut);
+			this.licenseTab.Controls.Add(this.lChangeLicenseBut);
+			this.licenseTab.Controls.Add(this.label5);
+			this.licenseTab.Controls.Add(this.lUserNum);
+			this.licenseTab.Controls.Add(this.licBox);
+			this.licenseTab.Controls.Add(this.lCompanyName);
+			this.licenseTab.Controls.Add(this.lNumUsers);
+			this.licenseTab.Location = new System.Drawing.Point(4, 22);
+			this.licenseTab.Name = "licenseTab";
+			this.licenseTab.Size = new System.Drawing.Size(458, 190);
+			this.licenseTab.TabIndex = 2;
+			this.licenseTab.Text = "License";
 			// 
 			// lImportLicense
 			// 
@@ -595,7 +584,7 @@ namespace TorteVel
 			this.tabPage1.ResumeLayout(false);
 			this.tabPage2.ResumeLayout(false);
 			((System.ComponentModel.ISupportInitialize)(this.syncMinutes)).EndInit();
-			this.oops.ResumeLayout(false);
+			this.licenseTab.ResumeLayout(false);
 			this.tabPage3.ResumeLayout(false);
 			this.ResumeLayout(false);
 
