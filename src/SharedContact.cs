@@ -1199,7 +1199,7 @@ namespace TorteVel
 					sqlCom.ExecuteNonQuery();
 
 					//properly identify new row in database and update changed varibales
-					sqlCom.CommandText="SELECT uID FROM contacts WHERE EntryID"+oID+" = '"+ FormatSql(contactItem.EntryID.ToString()) +"'";
+					sqlCom.CommandText="SELECT uID FROM contacts WHERE EntryID"+oID+" = '"+ FormatSql(contactItem.EntryID) +"'";
 					OleDbDataReader myReader = sqlCom.ExecuteReader();
 					myReader.Read();
 					string tuID = myReader["uID"].ToString();
@@ -1253,8 +1253,7 @@ namespace TorteVel
 		{
 			if (input.Equals("450111000"))
 			{
-				DateTime d = new DateTime(2000,1,1);
-				return d;
+				return new DateTime(2000,1,1);
 			}
 			else
 			{
@@ -1262,13 +1261,11 @@ namespace TorteVel
 				GroupCollection c = r.Match(input).Groups;
 				if (c.Count==7)
 				{
-					DateTime d = new DateTime(Convert.ToInt32(c[1].ToString()),Convert.ToInt32(c[2].ToString()),Convert.ToInt32(c[3].ToString()),Convert.ToInt32(c[4].ToString()),Convert.ToInt32(c[5].ToString()),Convert.ToInt32(c[6].ToString()));
-					return d;
+					return new DateTime(Convert.ToInt32(c[1].ToString()),Convert.ToInt32(c[2].ToString()),Convert.ToInt32(c[3].ToString()),Convert.ToInt32(c[4].ToString()),Convert.ToInt32(c[5].ToString()),Convert.ToInt32(c[6].ToString()));
 				}
 				else
 				{
-					DateTime d = new DateTime(2000,1,1);
-					return d;
+					return new DateTime(2000,1,1);
 				}
 			}
 		}
@@ -1703,7 +1700,7 @@ namespace TorteVel
 					int uIndex = index + 1;
 
 					//register user
-					string uName = WindowsIdentity.GetCurrent().Name.ToString();
+					string uName = WindowsIdentity.GetCurrent().Name;
 					if (isEval)
 						if (evalLic1InUse) 
 							if (evalLic2InUse) 
@@ -1942,7 +1939,7 @@ namespace TorteVel
 					//close up odac connection and start thinking about saving
 
 					if	(connectionTurnedOn)	myConnection.Close();
-					sqlCom.CommandText="UPDATE contacts SET EntryID"+oID+" = '"+ FormatSql(contactItem.EntryID.ToString()) +"', Changed"+oID+" = 'none' WHERE uID = " +ID;
+					sqlCom.CommandText="UPDATE contacts SET EntryID"+oID+" = '"+ FormatSql(contactItem.EntryID) +"', Changed"+oID+" = 'none' WHERE uID = " +ID;
 
 					sqlCom.ExecuteNonQuery();
 					Release(contactItem);
@@ -1962,15 +1959,15 @@ namespace TorteVel
 			// than the first row in the database is changed to change type.  If there is only one user "SELECT Changed"+oID+" FROM contacts WHERE uID = " + uID;
 			if (!disabled)
 			{
-				bool viaCommands=false,dbExists=false;
+				bool viaCommands=false;
 				ArrayList newChanged = new ArrayList();
 				try
 				{
-					bool conturnedon=false;
+					bool connectionTurnedOn=false;
 					if (myConnection.State==ConnectionState.Closed) 
 					{
 						myConnection.Open(); 
-						conturnedon=true;
+						connectionTurnedOn=true;
 					}	
 					if (changeType.Equals("change"))
 					{
@@ -2105,7 +2102,7 @@ namespace TorteVel
 						sqlCom.CommandText = sql;
 						sqlCom.ExecuteNonQuery();
 					}
-					if (conturnedon) myConnection.Close();
+					if (connectionTurnedOn) myConnection.Close();
 				}
 				catch (Exception e)
 				{Error(e);}
