@@ -1030,7 +1030,7 @@ namespace TorteVel
 							connectionTurnedOn=true;
 						}
 						sqlCom.ExecuteNonQuery();
-						if (contactItem.UserProperties.Item("uID") != null) Mark(UIDOf(contactItem),"change");
+						if (contactItem.UserProperties.Item("uID") != null) { if (!restore) Mark(UIDOf(contactItem),"change"); }
 						else
 						{
 							sqlCom.CommandText="SELECT uID FROM contacts WHERE EntryID"+oID+" = '"+ FormatSql(contactItem.EntryID) +"'";
@@ -1409,7 +1409,7 @@ namespace TorteVel
 				//close the connection if types are right
 				try
 				{
-					if (myConnection.State==ConnectionState.Closed) myConnection.Close();
+					if (myConnection.State==ConnectionState.Open) myConnection.Close();
 				}
 				catch (Exception e) { Error(e); }		
 			}
@@ -2331,6 +2331,7 @@ namespace TorteVel
 				{	contactItem = (Outlook.ContactItem)Item; }
 				catch(Exception e)
 				{ contactItem = null; }
+				if (contactItem == null) return;
 				bool FromSync = true;
 				if (contactItem.UserProperties.Item("FromSync") != null)
 					if ((bool)contactItem.UserProperties.Item("FromSync").Value)
@@ -2352,7 +2353,7 @@ namespace TorteVel
 							if (myConnection.State==ConnectionState.Closed) 
 							{
 								myConnection.Open(); 
-								connectionTurnedOn=false;
+								connectionTurnedOn=true;
 							}
 							sqlCom.CommandText="SELECT Changed"+oID+" FROM contacts WHERE uID="+UIDOf(contactItem);
 							OleDbDataReader myReader = sqlCom.ExecuteReader();
@@ -2395,6 +2396,7 @@ namespace TorteVel
 				{	contactItem = (Outlook.ContactItem)Item; }
 				catch(Exception e)
 				{ contactItem = null; }
+				if (contactItem == null) return;
 				bool FromSync = true;
 				if (contactItem.UserProperties.Item("FromSync") != null)
 					if ((bool)contactItem.UserProperties.Item("FromSync").Value)
@@ -2424,7 +2426,7 @@ namespace TorteVel
 							if (myConnection.State==ConnectionState.Closed) 
 							{
 								myConnection.Open(); 
-								connectionTurnedOn=false;
+								connectionTurnedOn=true;
 							}
 							sqlCom.CommandText="SELECT Changed"+oID+" FROM contacts WHERE uID="+UIDOf(contactItem);
 							OleDbDataReader myReader = sqlCom.ExecuteReader();

@@ -51,21 +51,32 @@ namespace System.Data.OleDb
 			//SQLite gives a statement the columns of the schema it last read, which another user may have altered since:
 			//a query of the schema reads it again, so that the columns are the database's own, as Jet's are
 			using (SqliteCommand schema = new SqliteCommand("SELECT count(*) FROM sqlite_master", Connection.connection)) schema.ExecuteScalar();
-			return new OleDbDataReader(new SqliteCommand(CommandText, Connection.connection).ExecuteReader(behavior));
+			SqliteCommand command = new SqliteCommand(CommandText, Connection.connection);
+			return new OleDbDataReader(command, command.ExecuteReader(behavior));
 		}
 	}
 
 	public class OleDbDataReader
 	{
+		private SqliteCommand command;
 		private SqliteDataReader reader;
 
-		internal OleDbDataReader(SqliteDataReader reader) { this.reader = reader; }
+		internal OleDbDataReader(SqliteCommand command, SqliteDataReader reader)
+		{
+			this.command = command;
+			this.reader = reader;
+		}
 
 		public bool Read() { return reader.Read(); }
 		public object this[string name] { get { return reader[name]; } }
 		public int FieldCount { get { return reader.FieldCount; } }
 		public string GetName(int i) { return reader.GetName(i); }
 		public bool IsClosed { get { return reader.IsClosed; } }
-		public void Close() { reader.Close(); }
+		//its statement goes with it, as the connection's file is released on Close only when no statement is left
+		public void Close()
+		{
+			reader.Close();
+			command.Dispose();
+		}
 	}
 }

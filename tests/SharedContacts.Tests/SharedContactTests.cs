@@ -42,6 +42,7 @@ namespace TorteVel.Tests
 			Add(first, "Ada", "Lovelace");
 			Sync(other);
 			Assert.Equal(new[] { "Ada Lovelace" }, Names(second));
+			Assert.False(DatabaseOpen());
 			Assert.Empty(boxes.Seen);
 		}
 
@@ -57,6 +58,7 @@ namespace TorteVel.Tests
 			contact.Email1Address = "ada@example.org";
 			contact.Save();
 			Idle();
+			Assert.False(DatabaseOpen());
 			Sync(other);
 			Assert.Equal("ada@example.org", Contacts(second)[0].Email1Address);
 			Assert.Empty(boxes.Seen);
@@ -75,6 +77,26 @@ namespace TorteVel.Tests
 			Sync(sc);
 			Sync(other);
 			Assert.Empty(Names(second));
+			Assert.Empty(boxes.Seen);
+		}
+
+		[Fact]
+		public void ContactMovedBackAfterItsDeleteIsRestoredWithoutMarkingItChanged()
+		{
+			Outlook.Application first = new Outlook.Application(), second = new Outlook.Application();
+			SharedContact sc = Start(first);
+			SharedContact other = Start(second, "SecondUser");
+			Outlook.ContactItem contact = Add(first, "Ada", "Lovelace");
+			Sync(other);
+
+			contact.Delete();
+			Sync(sc);
+			//the user moves it back from Deleted Items
+			contact.Move(first.GetNamespace("MAPI").Folders.Item("Shared Contacts").Folders.Item("Contacts"));
+			Sync(sc);
+			Assert.Equal(new[] { "none/none" }, Rows("SELECT Changed1 || '/' || Changed2 FROM contacts"));
+			Sync(other);
+			Assert.Equal(new[] { "Ada Lovelace" }, Names(second));
 			Assert.Empty(boxes.Seen);
 		}
 

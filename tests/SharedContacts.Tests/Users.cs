@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Runtime.InteropServices;
+using System.Text;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using Mono.Data.Sqlite;
@@ -116,10 +118,26 @@ namespace TorteVel.Tests
 			using (SqliteConnection connection = new SqliteConnection("Data Source=" + Path.Combine(db, "PCShared.mdb")))
 			{
 				connection.Open();
-				using (SqliteDataReader reader = new SqliteCommand(sql, connection).ExecuteReader())
+				using (SqliteCommand command = new SqliteCommand(sql, connection))
+				using (SqliteDataReader reader = command.ExecuteReader())
 					while (reader.Read()) rows.Add(reader[0].ToString());
 			}
 			return rows;
+		}
+
+		[DllImport("libc")]
+		static extern int readlink(string path, byte[] buffer, int size);
+
+		//whether this process still holds the database file open, as it does while a connection to it is open
+		protected bool DatabaseOpen()
+		{
+			byte[] target = new byte[4096];
+			foreach (string fd in Directory.GetFiles("/proc/self/fd"))
+			{
+				int length = readlink(fd, target, target.Length);
+				if (length > 0 && Encoding.UTF8.GetString(target, 0, length) == Path.Combine(db, "PCShared.mdb")) return true;
+			}
+			return false;
 		}
 
 		protected List<string> Columns()
