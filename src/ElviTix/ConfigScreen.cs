@@ -619,11 +619,19 @@ namespace TorteVel
 							MessageBox.Show("Please enter a path to store the db file");
 							noClose = true;
 							break;
+							// db folder not created
+						case 0:
+							noClose = true;
+							break;
 					}
 					break;
 					// invalid pst path
 				case 2:
 					MessageBox.Show("Please enter a path to store the .pst file");
+					noClose = true;
+					break;
+					// pst folder not created
+				case 0:
 					noClose = true;
 					break;
 			}

@@ -32,6 +32,15 @@ namespace TorteVel.Tests
 					Assert.Equal(new[] { "Please enter a path to store the .pst file" }, boxes.Seen);
 					Assert.False(screen.IsValid());
 
+					//a folder the user declines to create keeps the screen open with what was entered
+					screen = new ConfigScreen();
+					((TextBox)Field(screen, "pstpath")).Text = root + "/missing";
+					boxes.Answer = "No";
+					Click(screen, "fileOk_Click");
+					Assert.Equal("Directory does not exist.  Create directory?", boxes.Seen[1]);
+					Assert.False(screen.IsDisposed);
+					Assert.Equal(root + "/missing", ((TextBox)Field(screen, "pstpath")).Text);
+
 					screen = new ConfigScreen();
 					((TextBox)Field(screen, "pstpath")).Text = root + "/pst";
 					((TextBox)Field(screen, "dbpath")).Text = root + "/db\\";
